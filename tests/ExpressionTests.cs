@@ -14,8 +14,9 @@ namespace Tests
         [Theory]
         [InlineData("ExpressionSolver")]
         [InlineData("EquationSolver")]
-        public void MainSolvesLinesUntilQuit(string program)
+        public void MainSolvesLinesUntilQuitOrEndOfInput(string program)
         {
+            Assert.Equal("Expression>2\nExpression>", Run(program, "1+1\n"));
             Assert.Equal("Expression>7\nExpression>Expected ')'\nExpression>", Run(program, "1+2*3\n(1\nEXIT\n1\n"));
         }
 

@@ -16,10 +16,9 @@ namespace EquationSolver
             while (true)
             {
                 Console.Write("Expression>");
-                // ReadLine returns null at end of input; the empty string then goes to Solve like
-                // any other input.
-                string input = Console.ReadLine() ?? string.Empty;
-                if (input.Equals("exit", StringComparison.InvariantCultureIgnoreCase) || input.Equals("quit", StringComparison.InvariantCultureIgnoreCase) || input.Equals("bye", StringComparison.InvariantCultureIgnoreCase))
+                // ReadLine returns null at end of input, which ends the session like a quit word.
+                string input = Console.ReadLine();
+                if (input == null || input.Equals("exit", StringComparison.InvariantCultureIgnoreCase) || input.Equals("quit", StringComparison.InvariantCultureIgnoreCase) || input.Equals("bye", StringComparison.InvariantCultureIgnoreCase))
                     break;
                 try
                 {

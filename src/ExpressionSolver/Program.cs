@@ -8,7 +8,7 @@ namespace ExpressionSolver {
         // Known strings to quit a program
         static readonly string[] quitCommands = { "quit", "exit", "bye" };
         /// <summary>
-        /// Only a quit command ends the session. Input is lowercased first, so "EXIT" matches, but
+        /// A quit command or the end of input ends the session. Input is lowercased first, so "EXIT" matches, but
         /// it is not trimmed, so " quit" goes to the solver as an expression.
         /// </summary>
         static void Main() {
@@ -20,9 +20,9 @@ namespace ExpressionSolver {
                 // Prompt the user
                 Console.Write("Expression>");
                 // Read a line from console
-                var expr = Console.ReadLine() ?? string.Empty;
+                var expr = Console.ReadLine();
                 // Check if user entered a quit command
-                if (quitCommands.Contains(expr.ToLower()))
+                if (expr == null || quitCommands.Contains(expr.ToLower()))
                     // If so, return from method
                     return;
                 // Catching every exception keeps one invalid expression from ending the session.
