@@ -41,8 +41,7 @@ namespace EquationSolver
 
             Token last = null;
             StringBuilder sb = new StringBuilder();
-            // The last token is never visited, so it is not appended to the output.
-            for (i = 0; i < toks.Length - 1; i++)
+            for (i = 0; i < toks.Length; i++)
             {
                 Token token = toks[i];
                 if (token.IsWhiteSpace() || token.IsComment())
