@@ -50,13 +50,13 @@ namespace EquationSolver
                     // since there is nothing yet for them to separate.
                     if (i > 0 && last != null)
                     {
-                        int num = 0;
+                        int offset = 0;
                         Token next = null;
                         for (int x = 1; i + x < toks.Length; x++)
                         {
                             if (!(toks[i + x].IsComment() || toks[i + x].IsWhiteSpace()))
                             {
-                                num = x;
+                                offset = x;
                                 next = toks[i + x];
                                 break;
                             }
@@ -70,7 +70,7 @@ namespace EquationSolver
                             // Skips over the rest of the whitespace/comment run, landing so the
                             // loop's i++ reaches the next real token; the space is emitted only
                             // once per run.
-                            i += num - 1;
+                            i += offset - 1;
                         }
                     }
                 }
